@@ -1,0 +1,7 @@
+namespace CobraBuildTask
+{
+   public enum FileLineColumn
+    {
+        FileName,LineNumber,ColumnNumber
+    }
+}
