@@ -57,7 +57,7 @@ namespace CobraBuildTask
             try
             {
                 ///SINCE PATH TO "Cobra.exe" IS "PropertiesFile"("Cobra.BuildLogic.props")
-                string PathToCobraExe = this.CobraCompilerPath_prop + "\\cobra.exe";
+                string PathToCobraExe = System.IO.Path.Combine(this.CobraCompilerPath_prop, "cobra.exe");
 
                 // WILL NOT OPEN OTHER CMD WINDOWS OF PROCESSING BUT WILL RETURN THE RESULT IN THE STRING.
                 string ResultFromCobraProcess = CobraCore.RunCobraExe(PathToCobraExe, ArgumentsToCompiler, out CobraExeProcess);
