@@ -164,6 +164,9 @@ namespace CobraBuildTask.Tests
             Assert.True(rebuild.Execute());
             Assert.False(File.Exists(Path.Combine(OutputFolder, "stale.txt")));
             Assert.True(File.Exists(Path.Combine(OutputFolder, "Hello.exe")));
+
+            File.WriteAllText(Path.Combine(folder, "Hello.cobra"), "class Bad\n\n\tdef main\n\t  pass\n");
+            Assert.False(rebuild.Execute());
         }
 
         [Fact]
@@ -177,6 +180,9 @@ namespace CobraBuildTask.Tests
             compiler.Compile();
             Assert.Equal("Compiled " + output, compiler.ReturnStringFromCobraCompilerAfterCompilatoion_prop.Trim());
             Assert.True(File.Exists(output));
+
+            compiler.CobraCompilerPath_prop = folder;
+            Assert.Throws<System.ComponentModel.Win32Exception>(() => compiler.Compile());
         }
     }
 }

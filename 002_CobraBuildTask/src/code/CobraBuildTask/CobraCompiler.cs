@@ -63,9 +63,9 @@ namespace CobraBuildTask
                 string ResultFromCobraProcess = CobraCore.RunCobraExe(PathToCobraExe, ArgumentsToCompiler, out CobraExeProcess);
                 ReturnStringFromCobraCompilerAfterCompilatoion_prop = ResultFromCobraProcess;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                MessageBox.Show(!String.IsNullOrEmpty(ex.Message) ? ex.Message : " ");
+                throw;
             }
         }
 

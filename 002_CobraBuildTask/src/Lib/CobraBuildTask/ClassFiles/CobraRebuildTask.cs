@@ -52,7 +52,7 @@ namespace CobraBuildTask
                 CleanTaskInstance.OutputPath_prop=  this.OutputPath_prop;
                 CleanTaskInstance.BuildEngine=this.BuildEngine;
                 Log.LogWarning("Executing Clean");
-                CleanTaskInstance.Execute();
+                bool Cleaned = CleanTaskInstance.Execute();
                
                 Log.LogWarning("initializing build");
                 var  cobraBuildTaskInstance=new CobraBuildTask.CobraMainBuildTask() {  
@@ -82,10 +82,10 @@ namespace CobraBuildTask
               
                 Log.LogWarning("Executing build");
                 cobraBuildTaskInstance.BuildEngine=this.BuildEngine;
-                cobraBuildTaskInstance.Execute();
+                bool Built = cobraBuildTaskInstance.Execute();
                
                 
-                return true;}
+                return Cleaned && Built;}
             catch(Exception Ex)
             {
                 Log.LogErrorFromException(Ex);
