@@ -20,8 +20,8 @@ namespace CobraBuildTask.Tests
             Assert.Equal(File.ReadAllText(Path.Combine(example, "greeting.txt")), File.ReadAllText(Path.Combine(example, "bin", "Debug", "greeting.txt")));
         }
 
-        // the program's build output, beside the tests' own: 001_CobraLangDllCopy/bin/<configuration>/net48/
-        static readonly string CobraLangDllCopy = Path.Combine(Places.Root, "001_CobraLangDllCopy",
+        // the program's build output, beside the tests' own: CobraLangDllCopy/bin/<configuration>/net48/
+        static readonly string CobraLangDllCopy = Path.Combine(Places.Root, "CobraLangDllCopy",
             AppDomain.CurrentDomain.BaseDirectory.Substring(AppDomain.CurrentDomain.BaseDirectory.LastIndexOf("bin" + Path.DirectorySeparatorChar)), "CobraLangDllCopy.exe");
 
         [Fact]
