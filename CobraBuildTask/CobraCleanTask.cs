@@ -54,7 +54,7 @@ namespace CobraBuildTask
             {
                 if(OutputPathOfSolution!=null)
                 {
-                    string folderToBeDeleted=this.OutputPath_prop.GetMetadata("FullPath".Trim());
+                    string folderToBeDeleted=this.OutputPath_prop.GetMetadata("FullPath");
                     
                     
                     //deleting the bin directory that holds the output path passed from the project file

@@ -54,19 +54,12 @@ namespace CobraBuildTask
 
         public void Compile()
         {
-            try
-            {
-                ///SINCE PATH TO "Cobra.exe" IS "PropertiesFile"("Cobra.BuildLogic.props")
-                string PathToCobraExe = System.IO.Path.Combine(this.CobraCompilerPath_prop, "cobra.exe");
+            ///SINCE PATH TO "Cobra.exe" IS "PropertiesFile"("Cobra.BuildLogic.props")
+            string PathToCobraExe = System.IO.Path.Combine(this.CobraCompilerPath_prop, "cobra.exe");
 
-                // WILL NOT OPEN OTHER CMD WINDOWS OF PROCESSING BUT WILL RETURN THE RESULT IN THE STRING.
-                string ResultFromCobraProcess = CobraCore.RunCobraExe(PathToCobraExe, ArgumentsToCompiler, out CobraExeProcess);
-                ReturnStringFromCobraCompilerAfterCompilatoion_prop = ResultFromCobraProcess;
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // WILL NOT OPEN OTHER CMD WINDOWS OF PROCESSING BUT WILL RETURN THE RESULT IN THE STRING.
+            string ResultFromCobraProcess = CobraCore.RunCobraExe(PathToCobraExe, ArgumentsToCompiler, out CobraExeProcess);
+            ReturnStringFromCobraCompilerAfterCompilatoion_prop = ResultFromCobraProcess;
         }
 
         #region SOME INTERNAL PROPERTIES

@@ -123,7 +123,7 @@ namespace CobraBuildTask
                 this.GetExtraCommandlineArgs_ProvidedByUser_AsString(this.CobraCompilerCommamdLineArguments_prop);
                 this.GetAdditionalRefAssmPathsGivenByUser_AsString(this.ExtraReferenceAssemblyPaths_prop);
 
-                string strCommand = "-highlight".Trim();
+                string strCommand = "-highlight";
 
                 // WITH THE FOLLOWING "-r: DLLNAME1;..." AS ARGS ASISGN THE DLLS FOR THE APPLICATION
                 /// NOW WE HAVE PUT A (SP) "blak space" BEFORE EACH OF THE FILENAME FOR EACH FILE UNDER 'SOURCES' NODE

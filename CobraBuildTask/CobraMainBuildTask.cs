@@ -155,7 +155,7 @@ namespace CobraBuildTask
                 GetExtraCommandlineArgs_ProvidedByUser_AsString(CobraCompilerCommamdLineArguments_prop);
                 GetAdditionalRefAssmPathsGivenByUser_AsString(this.ExtraReferenceAssemblyPaths_prop);
                 
-               string Compile ="-compile".ToString();
+               string Compile ="-compile";
                 
                 ArgumentStringsForCompiler=
                     SINGLE_SPACE+

@@ -190,7 +190,7 @@ namespace CobraBuildTask
             }
 
             string str = 
-                "===============".Trim();
+                "===============";
 
             string strtime = String.Format("{0}{1}New Test {2}{3}{4}", FOUR_NEW_LINES, str, DateTime.Now.TimeOfDay, str, TWO_NEW_LINES);
             StringToWrite_ += strtime;
